@@ -12,6 +12,11 @@ namespace Connect.Utils
     /// </summary>
     public static class RestfulApiHelper
     {
+        static RestfulApiHelper()
+        {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// Get api infomration from the server.
         /// </summary>
