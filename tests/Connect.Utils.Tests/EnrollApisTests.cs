@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Connect.Utils.Tests
@@ -33,6 +34,23 @@ namespace Connect.Utils.Tests
             {
                 return server.Uri;
             }
+        }
+
+        [Fact]
+        public async Task GetRegionXmlText_ComesFromTheServerOrTheShippedFile()
+        {
+            using (var server = new TestServer(200, "\"<Regions><Region>EU</Region></Regions>\""))
+            {
+                PointAt(server.Uri);
+
+                Assert.Equal("<Regions><Region>EU</Region></Regions>", EnrollApis.GetRegionXmlText());
+                Assert.Equal("GET /enroll/v1/regions HTTP/1.1", server.RequestLine);
+                Assert.Equal("<Regions><Region>EU</Region></Regions>", await EnrollApis.GetRegionXmlTextAsync());
+            }
+
+            PointAt(ClosedServerUri());
+            Assert.Equal("Regions", XDocument.Parse(EnrollApis.GetRegionXmlText()).Root.Name);
+            Assert.Equal("Regions", XDocument.Parse(await EnrollApis.GetRegionXmlTextAsync()).Root.Name);
         }
 
         [Fact]
