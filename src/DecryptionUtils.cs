@@ -98,7 +98,7 @@ namespace Connect.Utils
 
                 using (MemoryStream ms = new MemoryStream(actualCipher))
                 {
-                    ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
+                    using (ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV))
                     using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                     {
                         using (StreamReader sr = new StreamReader(cs))
