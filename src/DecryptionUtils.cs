@@ -11,7 +11,7 @@ namespace Connect.Utils
     // ReSharper disable once InconsistentNaming
     public static class DecryptionUtils
     {
-        private const int replypBlockSize128Bit = 16;
+        private const int aesBlockSize128Bit = 16;
 
         /// <summary>
         /// Decrypts the encrypted message with provided key.
@@ -28,27 +28,27 @@ namespace Connect.Utils
 
             try
             {
-                byte[] inArray = new byte[replypBlockSize128Bit];
-                byte[] buffer;
-                byte[] numArray = Convert.FromBase64String(cipherText);
-                if (numArray.Length > replypBlockSize128Bit)
+                byte[] initVector = new byte[aesBlockSize128Bit];
+                byte[] actualCipher;
+                byte[] cipherBytes = Convert.FromBase64String(cipherText);
+                if (cipherBytes.Length > aesBlockSize128Bit)
                 {
-                    inArray = new byte[replypBlockSize128Bit];
-                    buffer = new byte[numArray.Length - inArray.Length];
-                    Buffer.BlockCopy(numArray, 0, inArray, 0, inArray.Length);
-                    Buffer.BlockCopy(numArray, inArray.Length, buffer, 0, buffer.Length);
+                    initVector = new byte[aesBlockSize128Bit];
+                    actualCipher = new byte[cipherBytes.Length - initVector.Length];
+                    Buffer.BlockCopy(cipherBytes, 0, initVector, 0, initVector.Length);
+                    Buffer.BlockCopy(cipherBytes, initVector.Length, actualCipher, 0, actualCipher.Length);
                 }
                 else
                 {
-                    buffer = numArray;
+                    actualCipher = cipherBytes;
                 }
 
                 using (Aes aes = Aes.Create())
                 {
                     aes.Key = Encoding.UTF8.GetBytes(key);
-                    aes.IV = inArray;
+                    aes.IV = initVector;
 
-                    using (MemoryStream ms = new MemoryStream(buffer))
+                    using (MemoryStream ms = new MemoryStream(actualCipher))
                     {
                         using (ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV))
                         {
@@ -81,16 +81,16 @@ namespace Connect.Utils
                 throw new ArgumentNullException(nameof(key));
 
             var cipherArr = Convert.FromBase64String(encryptedText);
-            if (cipherArr.Length <= replypBlockSize128Bit)
+            if (cipherArr.Length <= aesBlockSize128Bit)
                 throw new ArgumentException("The encrypted text is not correct.");
 
             using (Aes aes = Aes.Create())
             {
                 aes.Key = Encoding.UTF8.GetBytes(key);
 
-                var pbCipherU8Length = cipherArr.Length - replypBlockSize128Bit;
-                byte[] pbInitVector = new byte[replypBlockSize128Bit];
-                Array.Copy(cipherArr, pbCipherU8Length, pbInitVector, 0, replypBlockSize128Bit);
+                var pbCipherU8Length = cipherArr.Length - aesBlockSize128Bit;
+                byte[] pbInitVector = new byte[aesBlockSize128Bit];
+                Array.Copy(cipherArr, pbCipherU8Length, pbInitVector, 0, aesBlockSize128Bit);
                 aes.IV = pbInitVector;
 
                 byte[] actualCipher = new byte[pbCipherU8Length];
