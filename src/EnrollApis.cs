@@ -110,7 +110,7 @@ namespace Connect.Utils
                 ErrorMessage = null
             };
 
-            // A.5.2. 서버 우선 → 캐시 fallback (항상 서버 조회)
+            // 서버 우선 → 캐시 fallback (항상 서버 조회)
             // Always try server first, fallback to cache only on error
             try
             {
@@ -135,15 +135,13 @@ namespace Connect.Utils
             {
                 // 서버 연결 실패 시 로컬 캐시 파일을 fallback으로 사용
                 // On server connection failure, use local cache file as fallback
-                var errorMsg = string.Format("Server connection failed, using local cache. [{0}] {1}", ex.Status, ex.Message);
-                result.ErrorMessage = errorMsg;
+                result.ErrorMessage = string.Format("Server connection failed, using local cache. [{0}] {1}", ex.Status, ex.Message);
             }
             catch (Exception ex)
             {
                 // 기타 예외 시 로컬 캐시 파일을 fallback으로 사용
                 // On other exceptions, use local cache file as fallback
-                var errorMsg = ex.GetType().Name + ": " + ex.Message;
-                result.ErrorMessage = errorMsg;
+                result.ErrorMessage = ex.GetType().Name + ": " + ex.Message;
             }
 
             // Fallback: 로컬 캐시 파일 사용
@@ -163,7 +161,6 @@ namespace Connect.Utils
         /// <returns>NetworkMapperResult containing the JSON text and connection status</returns>
         public static NetworkMapperResult GetNetworkMapperJsonTextFromUrl(string enrollmentServerUrl, string environment, string region)
         {
-            var url = enrollmentServerUrl;
             var result = new NetworkMapperResult
             {
                 LoadedFromApi = false,
@@ -173,7 +170,7 @@ namespace Connect.Utils
             
             try
             {
-                var json = RestfulApiHelper.Get<NetworkMapperApiResponse>(url);
+                var json = RestfulApiHelper.Get<NetworkMapperApiResponse>(enrollmentServerUrl);
                 result.JsonText = JsonConvert.SerializeObject(json);
                 result.LoadedFromApi = true;
                 
@@ -191,14 +188,12 @@ namespace Connect.Utils
             catch (WebException ex)
             {
                 // On server connection failure, use local cache file as fallback
-                var errorMsg = string.Format("Server connection failed, using local cache. [{0}] {1}", ex.Status, ex.Message);
-                result.ErrorMessage = errorMsg;
+                result.ErrorMessage = string.Format("Server connection failed, using local cache. [{0}] {1}", ex.Status, ex.Message);
             }
             catch (Exception ex)
             {
                 // On other exceptions, use local cache file as fallback
-                var errorMsg = ex.GetType().Name + ": " + ex.Message;
-                result.ErrorMessage = errorMsg;
+                result.ErrorMessage = ex.GetType().Name + ": " + ex.Message;
             }
             
             // Fallback: Use local cache file
@@ -227,7 +222,7 @@ namespace Connect.Utils
                 + production_enrollment_path + environment + "/"
                 + region;
 
-            // A.5.2. 서버 우선 → 캐시 fallback (비동기도 동일 적용)
+            // 서버 우선 → 캐시 fallback (비동기도 동일 적용)
             try
             {
                 var json = await RestfulApiHelper.GetAsync<NetworkMapperApiResponse>(url);
@@ -260,7 +255,7 @@ namespace Connect.Utils
             const string fileNamePrefix = "NetworkMapperResult_";
             const string fileNameExtension = ".json";
 
-            var name = environment == "Qualification"
+            var name = environment == qualificationName
                 ? qualificationName
                 : region;
             var filePath = Path.Combine(GetExecutingPath(), "LocalConfigurationJsonFiles", environment, fileNamePrefix + name + fileNameExtension);
@@ -292,7 +287,7 @@ namespace Connect.Utils
             const string fileNamePrefix = "NetworkMapperResult_";
             const string fileNameExtension = ".json";
 
-            var name = environment == "Qualification"
+            var name = environment == qualificationName
                 ? qualificationName
                 : region;
             var directoryPath = Path.Combine(GetExecutingPath(), "LocalConfigurationJsonFiles", environment);
